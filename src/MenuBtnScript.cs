@@ -111,21 +111,21 @@ public class MenuBtnScript : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Converts seconds to "Xh Ym Z sec."; exact boundaries are not split, so 3600 gives "60m 0
-	/// sec." and 60 gives "60 sec.".
+	/// Converts seconds to "Xh Ym Z sec."; exact boundaries are split too, so 3600 gives "1h 0
+	/// sec." and 60 gives "1m 0 sec.".
 	/// </summary>
 	string HumanTime(int time)
 	{
 		string result = string.Empty;
 
-		if (time > 3600) {
+		if (time >= 3600) {
 			// Integer division already floors; e.g. 3725 gives "1h ", leaving 125, then "2m ",
 			// leaving 5.
 			result += (Mathf.FloorToInt(time / 3600)).ToString () + "h ";
 			time = time % 3600;
 		}
 
-		if (time > 60) {
+		if (time >= 60) {
 			result += (Mathf.FloorToInt(time / 60)).ToString () + "m ";
 			time = time % 60;
 		}
