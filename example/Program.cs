@@ -66,10 +66,10 @@ public static class Example
 			cam.transform.position = new Vector3 (50, 60, 0);
 
 			Canvas ("MainMenuCanvas", "NewGameBtn", "SettingsBtn", "StatsBtn", "ExitBtn");
-			GameObject settings = Canvas ("SettingsCanvas", "RightControlToggle", "FixedJoystickToggle", "BackBtn");
+			GameObject settings = Canvas ("SettingsCanvas", "BackBtn");
 			Child ("VolumeSlider", settings).AddComponent<Slider> ().maxValue = 10;
-			settings.transform.GetChild (0).gameObject.AddComponent<Toggle> ();
-			settings.transform.GetChild (1).gameObject.AddComponent<Toggle> ();
+			Child ("RightControlToggle", settings).AddComponent<Toggle> ();
+			Child ("FixedJoystickToggle", settings).AddComponent<Toggle> ();
 			GameObject stats = Canvas ("StatsCanvas", "ResetBtn", "BackBtn");
 			foreach (string name in new[] { "TotalText", "LastText", "BestText" }) {
 				Child (name, stats).AddComponent<Text> ();
@@ -86,12 +86,11 @@ public static class Example
 				player.AddComponent<AudioSource> ();
 			}
 
-			GameObject control = Canvas ("ControlCanvas", "Joystick", "Touchpad", "JumpButton", "PauseBtn");
-			control.transform.GetChild (0).gameObject.AddComponent<SimpleJoystick> ();
-			Rect (control.transform.GetChild (0), Vector2.zero, Vector2.zero);
-			Rect (control.transform.GetChild (1), Vector2.one, new Vector2 (-80, -80));
-			Rect (control.transform.GetChild (2), Vector2.right, new Vector2 (-60, 60));
-			Rect (control.transform.GetChild (3), Vector2.up, new Vector2 (10, -10));
+			GameObject control = Canvas ("ControlCanvas");
+			Rect (Child ("Joystick", control), Vector2.zero, Vector2.zero).AddComponent<SimpleJoystick> ();
+			Rect (Child ("Touchpad", control), Vector2.one, new Vector2 (-80, -80));
+			Rect (Child ("JumpButton", control), Vector2.right, new Vector2 (-60, 60));
+			Rect (Child ("PauseBtn", control), Vector2.up, new Vector2 (10, -10));
 
 			new GameObject ("FadeWhitePanel").AddComponent<Image> ().enabled = false;
 			Child ("ScoreNumbers", Canvas ("FinishCanvas", "NewGameBtn", "MenuBtn")).AddComponent<Text> ();
@@ -125,11 +124,12 @@ public static class Example
 		return canvas;
 	}
 
-	static void Rect (Transform t, Vector2 corner, Vector2 position)
+	static GameObject Rect (GameObject g, Vector2 corner, Vector2 position)
 	{
-		RectTransform rect = t.gameObject.AddComponent<RectTransform> ();
+		RectTransform rect = g.AddComponent<RectTransform> ();
 		rect.anchorMin = rect.anchorMax = rect.pivot = corner;
 		rect.anchoredPosition = position;
+		return g;
 	}
 
 	// calls the message by name on the scripts of the active objects, as Unity does
