@@ -57,8 +57,8 @@ public class MenuBtnScript : MonoBehaviour
 		// Volume defaults to 8 on a scale later divided by 10, giving 0.8 when no setting was
 		// saved.
 		GameObject.Find ("VolumeSlider").GetComponent<Slider> ().value = PlayerPrefs.GetInt ("Volume", 8);
-		GameObject.Find ("RightControlToggle").GetComponent<Toggle> ().isOn = PlayerPrefs.GetInt ("RightControl", 0) == 1 ? true : false;
-		GameObject.Find ("FixedJoystickToggle").GetComponent<Toggle> ().isOn = PlayerPrefs.GetInt ("FixedJoystick", 0) == 1 ? true : false;
+		GameObject.Find ("RightControlToggle").GetComponent<Toggle> ().isOn = PlayerPrefs.GetInt ("RightControl", 0) == 1;
+		GameObject.Find ("FixedJoystickToggle").GetComponent<Toggle> ().isOn = PlayerPrefs.GetInt ("FixedJoystick", 0) == 1;
 	}
 
 	public void ExitClick()
@@ -121,12 +121,12 @@ public class MenuBtnScript : MonoBehaviour
 		if (time >= 3600) {
 			// Integer division already floors; e.g. 3725 gives "1h ", leaving 125, then "2m ",
 			// leaving 5.
-			result += (Mathf.FloorToInt(time / 3600)).ToString () + "h ";
+			result += (time / 3600).ToString () + "h ";
 			time = time % 3600;
 		}
 
 		if (time >= 60) {
-			result += (Mathf.FloorToInt(time / 60)).ToString () + "m ";
+			result += (time / 60).ToString () + "m ";
 			time = time % 60;
 		}
 

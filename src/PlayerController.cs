@@ -291,14 +291,14 @@ public class PlayerController : MonoBehaviour
 					// total.
 					int lastPlayTime = PlayerPrefs.GetInt ("StatPlayTime", 0) - totalPlayTime;
 					int lastAirTime = PlayerPrefs.GetInt ("StatAirTime", 0) - totalAirTime;
-					GameObject.Find ("ScoreNumbers").GetComponent<Text> ().text = lastPlayTime + " sec.\n" + Mathf.RoundToInt (lastAirTime) + " sec.\n" + jumps;
+					GameObject.Find ("ScoreNumbers").GetComponent<Text> ().text = lastPlayTime + " sec.\n" + lastAirTime + " sec.\n" + jumps;
 
 					// A best time of 0 means none is stored yet.
 					if (PlayerPrefs.GetInt ("StatBestTime", 0) == 0 || lastPlayTime < PlayerPrefs.GetInt ("StatBestTime")) {
-						PlayerPrefs.SetInt ("StatBestTime", Mathf.RoundToInt (lastPlayTime));
+						PlayerPrefs.SetInt ("StatBestTime", lastPlayTime);
 					}
-					PlayerPrefs.SetInt ("StatLastPlayTime", Mathf.RoundToInt (lastPlayTime));
-					PlayerPrefs.SetInt ("StatLastAirTime", Mathf.RoundToInt (lastAirTime));
+					PlayerPrefs.SetInt ("StatLastPlayTime", lastPlayTime);
+					PlayerPrefs.SetInt ("StatLastAirTime", lastAirTime);
 					PlayerPrefs.SetInt ("StatLastJumps", jumps);
 					PlayerPrefs.SetInt ("StatLastFalls", falls);
 

@@ -117,7 +117,6 @@ namespace UnityEngine
 	public static class Mathf
 	{
 		public static float Abs (float f) => Math.Abs (f);
-		public static int FloorToInt (float f) => (int) Math.Floor (f);
 		public static int RoundToInt (float f) => (int) Math.Round (f);
 	}
 
