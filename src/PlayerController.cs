@@ -109,7 +109,7 @@ public class PlayerController : MonoBehaviour
 				if (fadeWhitePanel.color.a >= 1.0f) {
 					// The player is moved only at full white so the jump back is hidden.
 					transform.position = spawnPos;
-					cam.transform.eulerAngles = new Vector3 (0, 0, 0);
+					cam.transform.eulerAngles = Vector3.zero;
 					fadeIn = false;
 					falls++;
 					PlayerPrefs.SetInt ("StatFalls", PlayerPrefs.GetInt ("StatFalls", 0) + 1);
