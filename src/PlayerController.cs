@@ -262,8 +262,6 @@ public class PlayerController : MonoBehaviour
 		    // Only a mostly upward contact normal, above 0.9, counts as landing, so touching walls
 		    // does not restore jumping.
 		    if (other.contacts [0].normal.y > 0.9) {
-				// A finished run's time is the total saved during this session minus the total
-				// read at start.
 				inAir = false;
 			}
 		}
@@ -288,7 +286,8 @@ public class PlayerController : MonoBehaviour
 					UpdateTimeStats ();
 
 					// Time stats are flushed first so the last partial second is in the saved
-					// total.
+					// total. A finished run's time is the total saved during this session minus the
+					// total read at start.
 					int lastPlayTime = PlayerPrefs.GetInt ("StatPlayTime", 0) - totalPlayTime;
 					int lastAirTime = PlayerPrefs.GetInt ("StatAirTime", 0) - totalAirTime;
 					GameObject.Find ("ScoreNumbers").GetComponent<Text> ().text = lastPlayTime + " sec.\n" + lastAirTime + " sec.\n" + jumps;
