@@ -37,8 +37,8 @@ public class CityGenerator : MonoBehaviour
 				// to maxHeight-1, e.g. 10..19 outside the centre.
 				int height = Random.Range (maxHeight / 2, maxHeight);
 				int length = Random.Range (5, 9);
-				// Float Range is inclusive; for length 6 the shift lies in 3.5..8.5, which keeps
-				// the block's footprint inside its own 10-unit cell.
+				// Float Range is inclusive; for length 6 the shift lies in 3.5..8.5, so a block starts
+				// at least half a unit into its cell, and one 6 or more wide can reach into the next.
 				float xShift = Random.Range (length / 2f + 0.5f, length + length / 2f - 0.5f);
 				float zShift = Random.Range (length / 2f + 0.5f, length + length / 2f - 0.5f);
 
